@@ -252,7 +252,7 @@ namespace UnityEngine
                 Send(behaviour, "FixedUpdate");
             }
 
-            foreach (Rigidbody body in scene.SelectMany(o => o.components.OfType<Rigidbody>()).ToList())
+            foreach (Rigidbody body in scene.SelectMany(o => o.components.OfType<Rigidbody>()))
             {
                 if (!body.isKinematic)
                 {
@@ -272,7 +272,7 @@ namespace UnityEngine
                     if ((a.transform.position - b.transform.position).magnitude < a.radius + b.radius)
                     {
                         current.Add((a, b));
-                        string message = overlaps.Contains((a, b)) || overlaps.Contains((b, a)) ? "OnTriggerStay" : "OnTriggerEnter";
+                        string message = overlaps.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";
                         Trigger(a.gameObject, message, b);
                         Trigger(b.gameObject, message, a);
                     }
