@@ -338,7 +338,7 @@ public class Actions_Manager_Dimer : MonoBehaviour
                 {
                     Destroy(state_Manager.bond3_Joint);
                     state_Manager.bond1Dimer_Status = false;
-                    state_Manager.bond4Dimer_Obj = state_Manager.dummyGO_Obj;
+                    state_Manager.bond3Dimer_Obj = state_Manager.dummyGO_Obj;
                 }
             }
 

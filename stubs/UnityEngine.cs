@@ -100,7 +100,12 @@ namespace UnityEngine
             active = value;
         }
 
-        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        /// <summary>
+        /// Throws once a destroyed object has left the scene, as the engine does.
+        /// </summary>
+        public T GetComponent<T>() => destroyed && !Engine.scene.Contains(this)
+            ? throw new InvalidOperationException(name + " has been destroyed")
+            : components.OfType<T>().FirstOrDefault();
 
         public T AddComponent<T>() where T : Component, new()
         {

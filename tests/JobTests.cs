@@ -267,6 +267,24 @@ public class JobTests
     }
 
     [Fact]
+    public void Depolymerisation_StillReleasesTheBond4Partner_WhenTheBond3PartnerIsGone()
+    {
+        States_Manager_Dimer left = UnitWithCarrier(Seat(1, 0));
+        States_Manager_Dimer dropped = UnitWithCarrier(Seat(2, 0));
+        States_Manager_Dimer right = UnitWithCarrier(Seat(3, 0));
+        Steps(8);
+        UnityEngine.Object.Destroy(right.gameObject);
+        Steps(1);
+
+        dropped.drop2Level_0f = true;
+        Steps(1);
+
+        Assert.True(dropped.level0Dimer_State);
+        Assert.False(left.bond3Dimer_Status);
+        Assert.True(left.bond3_Obj.activeSelf);
+    }
+
+    [Fact]
     public void GammaSite_ReadsTakenWhileADimerHoldsIt_AndFreeWithTheDummy()
     {
         Bond1_State_Manager_Gamma site = Scene.gamma_Sites[6].GetComponent<Bond1_State_Manager_Gamma>();
