@@ -30,7 +30,7 @@ public class body_Actuate_Dimer : MonoBehaviour
     public void StopMotion()
     {
         ZeroForce();
-        thisBody.velocity = new Vector3(0f, 0f, 0f); ;
+        thisBody.velocity = new Vector3(0f, 0f, 0f);
     }
 
     public void SetForce(Vector3 newForce)
