@@ -152,8 +152,6 @@ public class Actions_Manager_Dimer : MonoBehaviour
         state_Manager.level1Dimer_State = true;
         state_Manager.level2Dimer_State = false;
 
-        newJoint1.enablePreprocessing = false;
-
         state_Manager.bond1_Obj.SetActive(true);
         state_Manager.bond2_Obj.SetActive(true);
         state_Manager.bond3_Obj.SetActive(false);
